@@ -1,0 +1,2 @@
+CREATE TABLE SysPar (SysParId VARCHAR(30) PRIMARY KEY, SysParVal VARCHAR(254));
+INSERT INTO SysPar (SysParId, SysParVal) VALUES ('GAMVersion', '1');

@@ -1,0 +1,117 @@
+// Stand-in for the generator's runtime, which no registry serves: data stores, their DBMS and the
+// errors they raise, written from what the programs call.
+using System;
+using System.Data.Common;
+using MySqlConnector;
+
+namespace GeneXus.Data
+{
+	public interface IGxDataStore
+	{
+	}
+
+	public interface ICursor
+	{
+	}
+
+	public interface IFieldGetter
+	{
+		string getString(int column, int length);
+	}
+
+	public interface IFieldSetter
+	{
+	}
+
+	public static class GxErrorMask
+	{
+		public const int GX_NOMASK = 0;
+		public const int GX_MASKLOOPLOCK = 1;
+	}
+
+	/// <summary>A DBMS failure with the DBMS's own code and text.</summary>
+	public class GxADODataException : Exception
+	{
+		public GxADODataException(int code, string text, string errorInfo) : base(text)
+		{
+			DBMSErrorCode = code;
+			DBMSErrorInfo = text;
+			ErrorInfo = errorInfo;
+		}
+
+		public int DBMSErrorCode { get; }
+		public string DBMSErrorInfo { get; }
+		/// <summary>Where it failed: the cursor's name.</summary>
+		public string ErrorInfo { get; }
+	}
+}
+
+namespace GeneXus.Data.ADO
+{
+	/// <summary>A data store of the configuration: its DBMS, and its connection, opened once.</summary>
+	public class GxDataStore : IGxDataStore
+	{
+		public GxDataRecord Db;
+		internal string ConnectionString;
+		DbConnection connection;
+
+		internal DbDataReader ExecuteReader(string sql)
+		{
+			if (connection == null)
+			{
+				connection = Db.Connect(ConnectionString);
+			}
+			DbCommand command = connection.CreateCommand();
+			command.CommandText = Db.Prepare(sql);
+			return command.ExecuteReader();
+		}
+
+		internal void Close()
+		{
+			connection?.Close();
+			connection = null;
+		}
+	}
+
+	/// <summary>What one DBMS does its own way; its type name names the DBMS.</summary>
+	public abstract class GxDataRecord
+	{
+		internal static GxDataRecord ForDbms(string dbms)
+		{
+			switch (dbms.ToLowerInvariant())
+			{
+				case "mysql": return new GxMySql();
+				default: throw new NotSupportedException("DBMS " + dbms);
+			}
+		}
+
+		internal abstract DbConnection Connect(string connectionString);
+
+		internal virtual string Prepare(string sql)
+		{
+			return sql;
+		}
+
+		internal abstract int ErrorCode(DbException exception);
+
+		internal virtual string ErrorText(DbException exception)
+		{
+			return exception.Message;
+		}
+	}
+
+	public class GxMySql : GxDataRecord
+	{
+		internal override DbConnection Connect(string connectionString)
+		{
+			MySqlConnection connection = new MySqlConnection(connectionString);
+			connection.Open();
+			return connection;
+		}
+
+		internal override int ErrorCode(DbException exception)
+		{
+			return ((MySqlException)exception).Number;
+		}
+	}
+}
