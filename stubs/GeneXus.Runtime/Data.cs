@@ -2,6 +2,7 @@
 // errors they raise, written from what the programs call.
 using System;
 using System.Data.Common;
+using Mono.Data.Sqlite;
 using MySqlConnector;
 
 namespace GeneXus.Data
@@ -81,6 +82,7 @@ namespace GeneXus.Data.ADO
 			switch (dbms.ToLowerInvariant())
 			{
 				case "mysql": return new GxMySql();
+				case "db2iseries": return new GxDb2ISeries();
 				default: throw new NotSupportedException("DBMS " + dbms);
 			}
 		}
@@ -112,6 +114,38 @@ namespace GeneXus.Data.ADO
 		internal override int ErrorCode(DbException exception)
 		{
 			return ((MySqlException)exception).Number;
+		}
+	}
+}
+
+namespace GeneXus.Data.ADO
+{
+	/// <summary>Stand-in for Db2 for i, which cannot be had here: the SQLite file of the connection string plays the database.</summary>
+	public class GxDb2ISeries : GxDataRecord
+	{
+		internal override DbConnection Connect(string connectionString)
+		{
+			SqliteConnection connection = new SqliteConnection(connectionString);
+			connection.Open();
+			return connection;
+		}
+
+		/// <summary>SQLite lacks the read hint; the rest runs as written.</summary>
+		internal override string Prepare(string sql)
+		{
+			return sql.Replace("FOR FETCH ONLY", "");
+		}
+
+		internal override int ErrorCode(DbException exception)
+		{
+			return (int)((SqliteException)exception).ErrorCode;
+		}
+
+		/// <summary>SQLite's own text: the last line of the message, whose first names the code.</summary>
+		internal override string ErrorText(DbException exception)
+		{
+			string[] lines = exception.Message.Split('\n');
+			return lines[lines.Length - 1].Trim();
 		}
 	}
 }

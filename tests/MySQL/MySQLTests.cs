@@ -34,38 +34,19 @@ public class MySQLTests : IDisposable
 
 	void Stamp(string version)
 	{
-		Sql(File.ReadAllText("../../../../../src/SysPar.sql").Replace("'1'", "'" + version + "'"), database);
-	}
-
-	static string Config(string connection)
-	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, "<configuration><connectionStrings>" +
-			"<add name='GAM' providerName='mysql' connectionString='" + connection + "'/>" +
-			"<add name='Default' providerName='mysql' connectionString='" + connection + "'/>" +
-			"</connectionStrings></configuration>");
-		return file;
-	}
-
-	static string Run(Action job)
-	{
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try { job(); } finally { Console.SetOut(console); }
-		return output.ToString();
+		Sql(Support.SysPar(version), database);
 	}
 
 	[Fact]
 	public void MainPrintsTheStampedVersionOrZeroWithoutTheRow()
 	{
 		Stamp(" 7 ");
-		string config = "\\config:" + Config(Server + "Database=" + database);
+		string config = "\\config:" + Support.Config("mysql", Server + "Database=" + database);
 		int code = 1;
-		Assert.Equal("version:7\n", Run(() => code = agamgetversion.Main(new[] { config })));
+		Assert.Equal("version:7\n", Support.Run(() => code = agamgetversion.Main(new[] { config })));
 		Assert.Equal(0, code);
 		Sql("DELETE FROM SysPar", database);
-		Assert.Equal("version:0\n", Run(() => agamgetversion.Main(new[] { config })));
+		Assert.Equal("version:0\n", Support.Run(() => agamgetversion.Main(new[] { config })));
 	}
 
 	[Theory]
@@ -75,45 +56,49 @@ public class MySQLTests : IDisposable
 	[InlineData("Port=1;Database={0}", "error 1042: ")]        // no server
 	public void DbmsFailuresAreAnsweredByTheCatchBlock(string connection, string expected)
 	{
-		string config = "\\config:" + Config(Server + string.Format(connection, database));
-		Assert.StartsWith(expected, Run(() => agamgetversion.Main(new[] { config })));
+		string config = "\\config:" + Support.Config("mysql", Server + string.Format(connection, database));
+		Assert.StartsWith(expected, Support.Run(() => agamgetversion.Main(new[] { config })));
 	}
 
+	/// <summary>This database's connections but the one asking.</summary>
 	long Connections()
 	{
-		for (int i = 0; i < 50 && Sql("SELECT COUNT(*) - 1 FROM information_schema.PROCESSLIST WHERE DB = '" + database + "'", database) > 0; i++)
+		return Sql("SELECT COUNT(*) - 1 FROM information_schema.PROCESSLIST WHERE DB = '" + database + "'", database);
+	}
+
+	/// <summary>The connections once the closed ones have left the server.</summary>
+	long ConnectionsLeft()
+	{
+		for (int i = 0; i < 50 && Connections() > 0; i++)
 		{
 			Thread.Sleep(100);
 		}
-		return Sql("SELECT COUNT(*) - 1 FROM information_schema.PROCESSLIST WHERE DB = '" + database + "'", database);
+		return Connections();
 	}
 
 	[Fact]
 	public void GamgetversionRunsTheProcedureOnItsContextAndItsCleanupClosesTheConnections()
 	{
 		Stamp("3");
-		GeneXus.Configuration.Config.ConfigFileName = Config(Server + "Database=" + database);
-		Assert.Equal("version:3\n", Run(() => new gamgetversion().execute()));
-		Assert.Equal(0, Connections());
+		GeneXus.Configuration.Config.ConfigFileName = Support.Config("mysql", Server + "Database=" + database);
+		Assert.Equal("version:3\n", Support.Run(() => new gamgetversion().execute()));
+		Assert.Equal(0, ConnectionsLeft());
 		GxContext context = new GxContext();
 		DataStoreUtil.LoadDataStores(context);
-		Assert.Equal("version:3\n", Run(() => new gamgetversion(context).execute()));
-		Assert.Equal(1, Sql("SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE DB = '" + database + "'", database) - 1);
+		Assert.Equal("version:3\n", Support.Run(() => new gamgetversion(context).execute()));
+		Assert.Equal(1, Connections());
 		context.CloseConnections();
-		Assert.Equal(0, Connections());
+		Assert.Equal(0, ConnectionsLeft());
 	}
 
 	[Fact]
 	public void QueuedComponentRunsTheReportAndWritesAFailureInsteadOfThrowingIt()
 	{
 		Stamp("5");
-		GeneXus.Configuration.Config.ConfigFileName = Config(Server + "Database=" + database);
-		Assert.Equal("version:5\n", Run(() => new agamgetversionQC().execute()));
-		GeneXus.Configuration.Config.ConfigFileName = Path.GetTempFileName();
-		File.WriteAllText(GeneXus.Configuration.Config.ConfigFileName, "<configuration/>");
-		string log = Path.Combine(Path.GetTempPath(), database);
-		Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + log);
-		Assert.Contains("KeyNotFoundException", Run(() => new agamgetversionQC().execute()));
-		Assert.Contains("KeyNotFoundException", File.ReadAllText(Directory.GetFiles(log, "*.log", SearchOption.AllDirectories)[0]));
+		GeneXus.Configuration.Config.ConfigFileName = Support.Config("mysql", Server + "Database=" + database);
+		Assert.Equal("version:5\n", Support.Run(() => new agamgetversionQC().execute()));
+		var (output, log) = Support.RunWithoutStores(() => new agamgetversionQC().execute());
+		Assert.Contains("KeyNotFoundException", output);
+		Assert.Contains("KeyNotFoundException", log);
 	}
 }

@@ -5,19 +5,17 @@ using GeneXus.Application;
 using GeneXus.Data;
 using GeneXus.Data.NTier;
 using GeneXus.Data.NTier.ADO;
-using GeneXus.Messaging;
 using GeneXus.Data.ADO;
 using GeneXus.Metadata;
 using GeneXus.Procedure;
 using GeneXus.Utils;
-using GeneXus.Security;
 namespace Jalnora.Security.API.Db2ISeries
 {
    /// <summary>
    /// Queued COM+ component that runs the version report out of process; it is not enlisted in a
    /// transaction.
    /// </summary>
-   [Transaction( Transaction = TransactionOption.NotSupported )]
+   [Transaction( TransactionOption.NotSupported )]
    public class agamgetversionQC : ServicedComponent, IagamgetversionQC
    {
       public void execute( )
