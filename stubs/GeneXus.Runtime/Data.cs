@@ -24,6 +24,41 @@ namespace GeneXus.Data
 	{
 	}
 
+	public delegate void ErrorHandler();
+
+	/// <summary>The error state that the context shares with its error handlers.</summary>
+	public class GxErrorHandlerInfo
+	{
+		public int Gx_dbe;
+		public string Gx_dbt = "";
+		public int Gx_eop;
+	}
+
+	/// <summary>Runs the procedure's handler on a DBMS failure; Gx_eop 2 asks to end the procedure.</summary>
+	public class GxErrorHandler
+	{
+		readonly ErrorHandler handler;
+		readonly GxErrorHandlerInfo info;
+
+		public GxErrorHandler(ErrorHandler handler, GxErrorHandlerInfo info)
+		{
+			this.handler = handler;
+			this.info = info;
+		}
+
+		internal bool EndsProcedure()
+		{
+			info.Gx_eop = 0;
+			handler();
+			return info.Gx_eop == 2;
+		}
+	}
+
+	public static class GxCacheFrequency
+	{
+		public const int OFF = 0;
+	}
+
 	public static class GxErrorMask
 	{
 		public const int GX_NOMASK = 0;
@@ -83,6 +118,7 @@ namespace GeneXus.Data.ADO
 			{
 				case "mysql": return new GxMySql();
 				case "db2iseries": return new GxDb2ISeries();
+				case "sqlserver": return new GxSqlServer();
 				default: throw new NotSupportedException("DBMS " + dbms);
 			}
 		}
@@ -120,20 +156,14 @@ namespace GeneXus.Data.ADO
 
 namespace GeneXus.Data.ADO
 {
-	/// <summary>Stand-in for Db2 for i, which cannot be had here: the SQLite file of the connection string plays the database.</summary>
-	public class GxDb2ISeries : GxDataRecord
+	/// <summary>What the SQLite stand-ins share: the SQLite file of the connection string plays the database.</summary>
+	public abstract class GxSqliteRecord : GxDataRecord
 	{
 		internal override DbConnection Connect(string connectionString)
 		{
 			SqliteConnection connection = new SqliteConnection(connectionString);
 			connection.Open();
 			return connection;
-		}
-
-		/// <summary>SQLite lacks the read hint; the rest runs as written.</summary>
-		internal override string Prepare(string sql)
-		{
-			return sql.Replace("FOR FETCH ONLY", "");
 		}
 
 		internal override int ErrorCode(DbException exception)
@@ -146,6 +176,45 @@ namespace GeneXus.Data.ADO
 		{
 			string[] lines = exception.Message.Split('\n');
 			return lines[lines.Length - 1].Trim();
+		}
+	}
+
+	/// <summary>Stand-in for Db2 for i, which cannot be had here; SQLite lacks only its read hint.</summary>
+	public class GxDb2ISeries : GxSqliteRecord
+	{
+		internal override string Prepare(string sql)
+		{
+			return sql.Replace("FOR FETCH ONLY", "");
+		}
+	}
+
+	/// <summary>
+	/// Stand-in for SQL Server, which cannot be had here: the file is also schema gam, and a missing
+	/// table or database file gets SQL Server's code. SQLite lacks only its read hint.
+	/// </summary>
+	public class GxSqlServer : GxSqliteRecord
+	{
+		internal override DbConnection Connect(string connectionString)
+		{
+			DbConnection connection = base.Connect(connectionString + ";FailIfMissing=True");
+			SqliteCommand attach = new SqliteCommand("ATTACH DATABASE @file AS gam", (SqliteConnection)connection);
+			attach.Parameters.AddWithValue("@file", new SqliteConnectionStringBuilder(connectionString).DataSource);
+			attach.ExecuteNonQuery();
+			return connection;
+		}
+
+		internal override string Prepare(string sql)
+		{
+			return sql.Replace("WITH (NOLOCK)", "");
+		}
+
+		internal override int ErrorCode(DbException exception)
+		{
+			if (((SqliteException)exception).ErrorCode == SQLiteErrorCode.CantOpen)
+			{
+				return 4060;
+			}
+			return exception.Message.Contains("no such table") ? 208 : base.ErrorCode(exception);
 		}
 	}
 }

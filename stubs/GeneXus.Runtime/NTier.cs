@@ -62,11 +62,18 @@ namespace GeneXus.Data.NTier
 		void execute(int cursor);
 		int getStatus(int cursor);
 		void close(int cursor);
+		void setErrorHandler(GxErrorHandler handler);
+	}
+
+	/// <summary>Ends a procedure once its error handler has run.</summary>
+	public class ReturnInErrorHandlerException : Exception
+	{
 	}
 
 	/// <summary>
 	/// Runs the helper's cursors on their data store and hands the first row to getResults; status
-	/// 101 is no row. A DBMS failure is thrown inside an exception whose InnerException is the
+	/// 101 is no row. A DBMS failure sets the context's Gx_dbe and Gx_dbt and goes to the error
+	/// handler; with none, it is thrown inside an exception whose InnerException is the
 	/// GxADODataException.
 	/// </summary>
 	public class DataStoreProvider : IDataStoreProvider
@@ -75,6 +82,7 @@ namespace GeneXus.Data.NTier
 		readonly IDataStoreHelper helper;
 		readonly Object[][] buffers;
 		readonly ICursor[] cursors;
+		GxErrorHandler errorHandler;
 
 		public DataStoreProvider(IGxContext context, IDataStoreHelper helper, Object[][] buffers)
 		{
@@ -96,7 +104,16 @@ namespace GeneXus.Data.NTier
 			catch (DbException e)
 			{
 				GxADODataException error = new GxADODataException(store.Db.ErrorCode(e), store.Db.ErrorText(e), " (" + current.Def.Name + ")");
-				throw new InvalidOperationException(error.Message, error);
+				context.Gx_dbe = error.DBMSErrorCode;
+				context.Gx_dbt = error.DBMSErrorInfo;
+				if (errorHandler == null)
+				{
+					throw new InvalidOperationException(error.Message, error);
+				}
+				if (errorHandler.EndsProcedure())
+				{
+					throw new ReturnInErrorHandlerException();
+				}
 			}
 			if (current.Status == 0)
 			{
@@ -112,6 +129,11 @@ namespace GeneXus.Data.NTier
 		public void close(int cursor)
 		{
 			((ADO.Cursor)cursors[cursor]).Close();
+		}
+
+		public void setErrorHandler(GxErrorHandler handler)
+		{
+			errorHandler = handler;
 		}
 	}
 }

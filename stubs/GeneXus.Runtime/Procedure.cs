@@ -23,6 +23,11 @@ namespace GeneXus.Procedure
 		protected void exitApplication()
 		{
 		}
+
+		protected void ExitApp()
+		{
+			exitApplication();
+		}
 	}
 }
 
@@ -37,6 +42,11 @@ namespace GeneXus.Metadata
 			object instance = Activator.CreateInstance(type, ctorArgs);
 			return type.GetMethod(method).Invoke(instance, args);
 		}
+
+		public static object Execute(string assemblyName, string nameSpace, string className, Object[] ctorArgs, string method, Object[] args)
+		{
+			return Execute(assemblyName, nameSpace + "." + className, ctorArgs, method, args);
+		}
 	}
 }
 
@@ -47,6 +57,13 @@ namespace GeneXus.Utils
 		public static void SaveToEventLog(string source, Exception exception)
 		{
 			EventLog.WriteEntry(source, exception.ToString(), EventLogEntryType.Error);
+		}
+
+		/// <summary>Reports a failure that nothing handled, on standard error; Main returns what this returns.</summary>
+		public static int HandleException(Exception exception, string program, string[] args)
+		{
+			Console.Error.WriteLine(program + " " + string.Join(" ", args) + ": " + exception);
+			return 1;
 		}
 	}
 
@@ -74,6 +91,11 @@ namespace GeneXus.Utils
 		public static int StringSearch(string text, string what, int start)
 		{
 			return text.IndexOf(what, start - 1, StringComparison.Ordinal) + 1;
+		}
+
+		public static int StrCmp(string a, string b)
+		{
+			return string.CompareOrdinal(a, b);
 		}
 
 		public static string Lower(string text)
