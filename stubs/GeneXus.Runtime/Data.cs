@@ -152,10 +152,7 @@ namespace GeneXus.Data.ADO
 			return ((MySqlException)exception).Number;
 		}
 	}
-}
 
-namespace GeneXus.Data.ADO
-{
 	/// <summary>What the SQLite stand-ins share: the SQLite file of the connection string plays the database.</summary>
 	public abstract class GxSqliteRecord : GxDataRecord
 	{
