@@ -60,10 +60,10 @@ public class MySQLTests : IDisposable
 		Assert.StartsWith(expected, Support.Run(() => agamgetversion.Main(new[] { config })));
 	}
 
-	/// <summary>This database's connections but the one asking.</summary>
+	/// <summary>This database's connections, asked from a connection to no database.</summary>
 	long Connections()
 	{
-		return Sql("SELECT COUNT(*) - 1 FROM information_schema.PROCESSLIST WHERE DB = '" + database + "'", database);
+		return Sql("SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE DB = '" + database + "'", "");
 	}
 
 	/// <summary>The connections once the closed ones have left the server.</summary>
