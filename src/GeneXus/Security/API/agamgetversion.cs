@@ -116,7 +116,7 @@ namespace GeneXus.Security.API
 			}
 			else
 			{
-				context.StatusMessage( StringUtil.Format( "error %1: %2", StringUtil.Trim( StringUtil.Str( (decimal)(context.Gx_dbe), 5, 0)), context.Gx_dbt, "", "", "", "", "", "", "") );
+				context.StatusMessage( StringUtil.Format( "error %1: %2", StringUtil.Trim( StringUtil.Str( context.Gx_dbe, 5, 0)), context.Gx_dbt, "", "", "", "", "", "", "") );
 			}
 			context.Gx_eop = 2;
 		}

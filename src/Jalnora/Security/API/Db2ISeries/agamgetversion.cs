@@ -145,7 +145,7 @@ namespace Jalnora.Security.API.Db2ISeries
                   {
                      // Str with length 5 formats the code right-aligned and Trim strips the
                      // padding, e.g. 208 becomes "208".
-                     context.StatusMessage( StringUtil.Format( "error %1: %2", StringUtil.Trim( StringUtil.Str( (decimal)(AV13NroException), 5, 0)), AV12txtdebug, "", "", "", "", "", "", "")) ;
+                     context.StatusMessage( StringUtil.Format( "error %1: %2", StringUtil.Trim( StringUtil.Str( AV13NroException, 5, 0)), AV12txtdebug, "", "", "", "", "", "", "")) ;
                   }
                }
                else if ( StringUtil.StringSearch( StringUtil.Lower( AV14ConnDBName), "mysql", 1) > 0 )
@@ -159,12 +159,12 @@ namespace Jalnora.Security.API.Db2ISeries
                   }
                   else
                   {
-                     context.StatusMessage( StringUtil.Format( "error %1: %2", StringUtil.Trim( StringUtil.Str( (decimal)(AV13NroException), 5, 0)), AV12txtdebug, "", "", "", "", "", "", "")) ;
+                     context.StatusMessage( StringUtil.Format( "error %1: %2", StringUtil.Trim( StringUtil.Str( AV13NroException, 5, 0)), AV12txtdebug, "", "", "", "", "", "", "")) ;
                   }
                }
                else
                {
-                  context.StatusMessage( StringUtil.Format( "error %1: %2", StringUtil.Trim( StringUtil.Str( (decimal)(AV13NroException), 5, 0)), AV12txtdebug, "", "", "", "", "", "", "")) ;
+                  context.StatusMessage( StringUtil.Format( "error %1: %2", StringUtil.Trim( StringUtil.Str( AV13NroException, 5, 0)), AV12txtdebug, "", "", "", "", "", "", "")) ;
                }
             }
          }
@@ -231,7 +231,7 @@ namespace Jalnora.Security.API.Db2ISeries
                }
             }
          );
-         context.Gx_err = (short)(0) ;
+         context.Gx_err = 0 ;
       }
 
       private short AV11lang ;
@@ -369,7 +369,7 @@ namespace Jalnora.Security.API.Db2ISeries
 
       public override void initialize( )
       {
-         context.Gx_err = (short)(0) ;
+         context.Gx_err = 0 ;
       }
 
       private void executePrivate( )

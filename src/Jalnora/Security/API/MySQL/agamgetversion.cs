@@ -370,7 +370,7 @@ namespace Jalnora.Security.API.MySQL
 									args= new Object[] {};
 				// The procedure is loaded by name and handed this context, so it reuses this
 				// instance's connections and leaves them open on its own cleanup.
-				GeneXus.Metadata.ClassLoader.Execute("agamgetversion","Jalnora.Security.API.MySQL.agamgetversion", new Object[] {(Object) (context)}, "execute",  args);
+				GeneXus.Metadata.ClassLoader.Execute("agamgetversion","Jalnora.Security.API.MySQL.agamgetversion", new Object[] {context}, "execute",  args);
 			cleanup();
 		}
 
