@@ -286,7 +286,7 @@ namespace GeneXus.Security.API
 			agamgetversionqc = null;
 			try
 			{
-				Object service = System.Runtime.InteropServices.Marshal.BindToMoniker("new:GeneXus.Security.API.agamgetversionQC");
+				System.Runtime.InteropServices.Marshal.BindToMoniker("new:GeneXus.Security.API.agamgetversionQC");
 				// Binding through the "queue:" moniker records the call for COM+ queued delivery
 				// instead of running it now. This needs the InterfaceQueuing attribute on
 				// IagamgetversionQC.

@@ -351,7 +351,7 @@ namespace Jalnora.Security.API.MySQL
 			IagamgetversionQC ws = null;
 			try
 			{
-				Object obj = Marshal.BindToMoniker("new:Jalnora.Security.API.MySQL.agamgetversionQC") ; 
+				Marshal.BindToMoniker("new:Jalnora.Security.API.MySQL.agamgetversionQC") ;
 				// The queue moniker records the call and returns at once, so execute on it does
 				// not wait for the version check to run.
 				ws = (IagamgetversionQC) Marshal.BindToMoniker("queue:/new:Jalnora.Security.API.MySQL.agamgetversionQC") ;
