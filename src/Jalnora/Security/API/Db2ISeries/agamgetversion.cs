@@ -272,7 +272,7 @@ namespace Jalnora.Security.API.Db2ISeries
             prmP007S2 = new Object[] {
             } ;
             def= new CursorDef[] {
-                new CursorDef("P007S2", "SELECT SysParId, SysParVal FROM SysPar WHERE SysParId = 'GAMVersion' ORDER BY SysParId  FOR FETCH ONLY",false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKLOOPLOCK, false, this,prmP007S2,1, 0 ,false,true )
+                new CursorDef("P007S2", "SELECT SysParId, SysParVal FROM SysPar WHERE SysParId = 'GAMVersion' ORDER BY SysParId  FOR FETCH ONLY",false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKLOOPLOCK, false, this,prmP007S2,1, GxCacheFrequency.OFF ,false,true )
             };
          }
       }

@@ -274,7 +274,7 @@ namespace Jalnora.Security.API.MySQL
 				};
 				// The query has no parameters, so setParameters has no cases for it.
 				def= new CursorDef[] {
-					new CursorDef("P007S2", "SELECT `SysParId`, `SysParVal` FROM `SysPar` WHERE `SysParId` = 'GAMVersion' ORDER BY `SysParId` ", false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKLOOPLOCK, false, this,prmP007S2, 1,0,false,true )
+					new CursorDef("P007S2", "SELECT `SysParId`, `SysParVal` FROM `SysPar` WHERE `SysParId` = 'GAMVersion' ORDER BY `SysParId` ", false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKLOOPLOCK, false, this,prmP007S2, 1,GxCacheFrequency.OFF,false,true )
 				};
 			}
 		}
