@@ -217,11 +217,11 @@ namespace GeneXus.Security.API
 			// The definitions are static and built once for all instances.
 			if ( def == null )
 			{
-				Object[] cmdBufs;
-				cmdBufs = new Object[] {
+				Object[] prmP007S2;
+				prmP007S2 = new Object[] {
 				};
 				def= new CursorDef[] {
-					new CursorDef("P007S2", "SELECT [SysParId], [SysParVal] FROM gam.[SysPar] WITH (NOLOCK) WHERE [SysParId] = 'GAMVersion' ORDER BY [SysParId] ",false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKLOOPLOCK, false, this,cmdBufs,1,GxCacheFrequency.OFF ,false,true)
+					new CursorDef("P007S2", "SELECT [SysParId], [SysParVal] FROM gam.[SysPar] WITH (NOLOCK) WHERE [SysParId] = 'GAMVersion' ORDER BY [SysParId] ",false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKLOOPLOCK, false, this,prmP007S2,1,GxCacheFrequency.OFF ,false,true)
 				};
 			}
 		}

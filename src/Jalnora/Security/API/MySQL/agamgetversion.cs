@@ -348,20 +348,20 @@ namespace Jalnora.Security.API.MySQL
 		[MethodImpl(MethodImplOptions.NoOptimization)]
 		public  void executeSubmit()
 		{
-			IagamgetversionQC ws = null;
+			IagamgetversionQC agamgetversionqc = null;
 			try
 			{
 				Marshal.BindToMoniker("new:Jalnora.Security.API.MySQL.agamgetversionQC") ;
 				// The queue moniker records the call and returns at once, so execute on it does
 				// not wait for the version check to run.
-				ws = (IagamgetversionQC) Marshal.BindToMoniker("queue:/new:Jalnora.Security.API.MySQL.agamgetversionQC") ;
-				ws.execute();
+				agamgetversionqc = (IagamgetversionQC) Marshal.BindToMoniker("queue:/new:Jalnora.Security.API.MySQL.agamgetversionQC") ;
+				agamgetversionqc.execute();
 			}
 			finally
 			{
 				// The COM reference is released even when binding or the queued call throws; it
 				// stays null if binding failed.
-				if (ws != null) Marshal.ReleaseComObject(ws);
+				if (agamgetversionqc != null) Marshal.ReleaseComObject(agamgetversionqc);
 			}
 		}
 
